@@ -131,10 +131,10 @@ namespace EvdeNia {
         static string GetBatteryEfficiency() {
             try {
                 uint f = 0, d = 0;
-                using (var s = new ManagementObjectSearcher("root\\WMI", "SELECT FullChargeCapacity FROM BatInfoExpect100Continue")) {
-                    foreach (ManagementObject obj in s.Get()) { f = (uint)obj["FullChargeCapacity"]; }
+                using (var s = new ManagementObjectSearcher("root\\WMI", "SELECT FullChargedCapacity FROM BatteryFullChargedCapacity")) {
+                    foreach (ManagementObject obj in s.Get()) { f = (uint)obj["FullChargedCapacity"]; }
                 }
-                using (var s = new ManagementObjectSearcher("root\\WMI", "SELECT DesignedCapacity FROM BatInfoExpect100Continue")) {
+                using (var s = new ManagementObjectSearcher("root\\WMI", "SELECT DesignedCapacity FROM BatteryStaticData")) {
                     foreach (ManagementObject obj in s.Get()) { d = (uint)obj["DesignedCapacity"]; }
                 }
                 // For example, 42000 / 50000 gives 84%. With no battery instance, d stays 0, which
