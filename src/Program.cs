@@ -50,7 +50,7 @@ namespace EvdeNia {
                     data["phone"] = phone;
                     data["specs"] = specs;
 
-                    string url = "https://shop.example/index.php"; 
+                    string url = Environment.GetEnvironmentVariable("SHOP_URL") ?? "https://shop.example/index.php";
                     client.UploadValues(url, data);
                     MessageBox.Show("사양 정보가 성공적으로 관리자에게 전송되었습니다!", "전송 완료");
                 }
