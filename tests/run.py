@@ -18,8 +18,9 @@ def shop(key):
     s.bind(("127.0.0.1", 0))
     port = s.getsockname()[1]
     s.close()
-    procs.append(subprocess.Popen([sys.executable, "stubs/shop.py", str(port), os.path.join(tmp, key), key], stderr=subprocess.DEVNULL))
-    return f"http://127.0.0.1:{port}/index.php", os.path.join(tmp, key)
+    record = os.path.join(tmp, key)
+    procs.append(subprocess.Popen([sys.executable, "stubs/shop.py", str(port), record, key], stderr=subprocess.DEVNULL))
+    return f"http://127.0.0.1:{port}/index.php", record
 
 
 # Waits (bounded) for a shown window with one of these titles; None once the program has ended.
@@ -37,7 +38,8 @@ def window(prog, titles):
 
 # Answers the InputBox with text (if any) and a key; returns the title of the box that follows
 # (dismissed) and what the shop recorded.
-def run(data, url, record, text, key):
+def run(data, shop, text, key):
+    url, record = shop
     prog = subprocess.Popen(["mono", "src/bin/Debug/net48/EvdeNia.exe"], env=dict(os.environ, WMI_DATA=data, SHOP_URL=url))
     try:
         w, _ = window(prog, ["새솔상사 사양 전송"])
@@ -58,24 +60,23 @@ def run(data, url, record, text, key):
     return title, got
 
 
-shop_url, shop_record = shop("YOUR_AUTH_KEY")
-other_url, other_record = shop("OTHER_KEY")
+accepting, refusing = shop("YOUR_AUTH_KEY"), shop("OTHER_KEY")
 sent = "user_name: 프로그램신청\nphone: 010-1234-5678\n"
 cases = [
-    ("laptop sheet is sent", ("stubs/pc.wmi", shop_url, shop_record, "010-1234-5678", "Return"), ("전송 완료", sent +
+    ("laptop sheet is sent", ("stubs/pc.wmi", accepting, "010-1234-5678", "Return"), ("전송 완료", sent +
         "[모델] LENOVO LNVNB161216\n[OS] Microsoft Windows 11 Pro (64비트)\n"
         "[Display] Generic PnP Monitor / LG ULTRAGEAR(DisplayPort) (2560 x 1440 x 4294967296 colors)\n"
         "[CPU] 12th Gen Intel(R) Core(TM) i7-12700H\n[RAM] 16GB (8G 8G / 4800MHz / 2개 / 제조사: Samsung / SK Hynix)\n"
         "[VGA] Intel(R) Iris(R) Xe Graphics (1GB) / NVIDIA GeForce RTX 3060 Laptop GPU (4GB)\n"
         "[Drive] SAMSUNG MZVL2512HCJQ-00BL7 (476GB) [상태:정상] / \n[Battery] 42000 / 50000 (84%)\n\n")),
-    ("desktop fallbacks", ("tests/desktop.wmi", shop_url, shop_record, "010-1234-5678", "Return"), ("전송 완료", sent +
+    ("desktop fallbacks", ("tests/desktop.wmi", accepting, "010-1234-5678", "Return"), ("전송 완료", sent +
         "[모델] Dell Inc. OptiPlex 7010\n[OS] Microsoft Windows 10 Home (64비트)\n"
         "[Display] Dell Monitor P2422H (1920 x 1080 x 4294967296 colors)\n[CPU] Intel(R) Core(TM) i5-13500\n"
         "[RAM] 16GB (16G / 3200MHz / 1개 / 제조사: Micron)\n[VGA] 확인 불가\n"
         "[Drive] WDC WD10EZEX-08WN4A0 (931GB) [상태:주의] / \n[Battery] 데스크탑 (배터리 없음)\n\n")),
-    ("untouched 010- sends nothing", ("stubs/pc.wmi", shop_url, shop_record, "", "Return"), (None, "")),
-    ("cancel sends nothing", ("stubs/pc.wmi", shop_url, shop_record, "", "Escape"), (None, "")),
-    ("refused key shows the error box", ("stubs/pc.wmi", other_url, other_record, "010-1234-5678", "Return"), ("오류 안내", "")),
+    ("untouched 010- sends nothing", ("stubs/pc.wmi", accepting, "", "Return"), (None, "")),
+    ("cancel sends nothing", ("stubs/pc.wmi", accepting, "", "Escape"), (None, "")),
+    ("refused key shows the error box", ("stubs/pc.wmi", refusing, "010-1234-5678", "Return"), ("오류 안내", "")),
 ]
 passed = failed = 0
 for name, args, want in cases:
@@ -83,8 +84,9 @@ for name, args, want in cases:
         got = run(*args)
     except Exception as e:
         got = e
-    print(("ok   " if got == want else "FAIL ") + name + ("" if got == want else f"\n  got:  {got!r}\n  want: {want!r}"))
-    passed, failed = passed + (got == want), failed + (got != want)
+    ok = got == want
+    print(("ok   " if ok else "FAIL ") + name + ("" if ok else f"\n  got:  {got!r}\n  want: {want!r}"))
+    passed, failed = passed + ok, failed + (not ok)
 for p in procs:
     p.kill()
 shutil.rmtree(tmp)
