@@ -20,7 +20,7 @@ namespace EvdeNia {
                 string vga = GetVgaDetail();
                 string model = GetDetailedModel(); 
                 string os = GetOSInfo();           
-                string display = GetDisplayFinal(); 
+                string display = GetDisplayDetail(); 
                 string ram = GetRamDetail();
                 string drive = GetDriveDetail(); // 💡 드라이브 조회
                 string health = GetBatteryEfficiency();
@@ -58,7 +58,7 @@ namespace EvdeNia {
             catch (Exception ex) { MessageBox.Show("오류 발생: " + ex.Message, "오류 안내"); }
         }
 
-        static string GetDisplayFinal() {
+        static string GetDisplayDetail() {
             try {
                 List<string> names = new List<string>();
                 string res = "";
