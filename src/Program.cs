@@ -176,23 +176,23 @@ namespace EvdeNia {
 
         static string GetRamDetail() {
             try {
-                string r = ""; long t = 0; int c = 0; string s = ""; string manufacturers = "";
-                using (var h = new ManagementObjectSearcher("SELECT Capacity, Speed, Manufacturer FROM Win32_PhysicalMemory")) {
-                    foreach (ManagementObject o in h.Get()) {
+                string sizes = ""; long total = 0; int count = 0; string speed = ""; string manufacturers = "";
+                using (var s = new ManagementObjectSearcher("SELECT Capacity, Speed, Manufacturer FROM Win32_PhysicalMemory")) {
+                    foreach (ManagementObject obj in s.Get()) {
                         // Integer division truncates, so 8589934592 bytes gives 8. Modules under
                         // 1GB count as 0.
-                        long sizeG = Convert.ToInt64(o["Capacity"]) / (1024 * 1024 * 1024);
+                        long sizeG = Convert.ToInt64(obj["Capacity"]) / (1024 * 1024 * 1024);
                         // Only the last module's speed survives the loop.
-                        s = o["Speed"]?.ToString();
-                        string m = o["Manufacturer"]?.ToString().Trim();
+                        speed = obj["Speed"]?.ToString();
+                        string m = obj["Manufacturer"]?.ToString().Trim();
                         if (m == "00CE") m = "Samsung"; else if (m == "0ADF") m = "SK Hynix"; else if (m == "02FE") m = "Micron";
-                        r += $"{sizeG}G ";
+                        sizes += $"{sizeG}G ";
                         manufacturers += m + " / ";
-                        t += sizeG; c++;
+                        total += sizeG; count++;
                     }
                 }
                 // With no modules, this reads as "0GB" with an empty list.
-                return $"{t}GB ({r.Trim()} / {s}MHz / {c}개 / 제조사: {manufacturers.TrimEnd(' ', '/')})";
+                return $"{total}GB ({sizes.Trim()} / {speed}MHz / {count}개 / 제조사: {manufacturers.TrimEnd(' ', '/')})";
             } catch { return "확인 불가"; }
         }
 
