@@ -22,7 +22,7 @@ namespace EvdeNia {
                 string os = GetOSInfo();           
                 string display = GetDisplayDetail(); 
                 string ram = GetRamDetail();
-                string drive = GetDriveDetail(); // 💡 드라이브 조회
+                string drive = GetDriveDetail();
                 string health = GetBatteryEfficiency();
 
                 string specs = 
@@ -144,7 +144,6 @@ namespace EvdeNia {
             } catch { return "확인 불가"; }
         }
 
-        // 💡 드라이브 상세 탐지 기능
         static string GetDriveDetail() {
             try {
                 string result = "";
